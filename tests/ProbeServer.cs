@@ -1,6 +1,5 @@
 using System;
 using Microsoft.EnterpriseManagement;
-using Microsoft.EnterpriseManagement.Configuration;
 using Microsoft.EnterpriseManagement.Monitoring;
 using SCOMIintegration;
 using Xunit;
