@@ -84,6 +84,8 @@ namespace NorneNex.Tests
             scomi.AgentManagedComputer = "host2.corp";
             Assert.False(scomi.CheckNornenexMonitoringObject());
             Assert.Equal("Expected NorneNex Probe monitoring object for agent-managed computer.", scomi.LastErrorText);
+            Assert.False(scomi.PassPerformanceData("Probe", "", "Response time", 1, 2026, 3, 1, 10, 20, 30));
+            Assert.Empty(server.Probe.GetMonitoringPerformanceData(new MonitoringPerformanceDataCriteria("CounterName LIKE '%'")));
         }
 
         [Fact]

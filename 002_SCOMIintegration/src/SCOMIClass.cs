@@ -296,6 +296,7 @@ namespace SCOMIintegration
             if (i > i_max)
             {
               m_sLastErrorText = "Expected NorneNex Probe monitoring object for agent-managed computer.";
+              m_mo = null;
             }
             else
             {
