@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Microsoft.EnterpriseManagement;
 using Microsoft.EnterpriseManagement.Common;
 using Microsoft.EnterpriseManagement.Monitoring;
 using NorneNex.PLMSCOMPerformanceAccessor;
@@ -32,20 +33,29 @@ namespace NorneNex.Tests
             return (IPLMSCOMMetrics)metrics[index];
         }
 
+        private sealed class GroupAccessor : CPLMSCOMPerformanceAccessor
+        {
+            public ManagementGroup Group { get { return m_ManagementGroup; } }
+        }
+
         [Fact]
         public void OpenConnection_AsCurrentIdentityAndWithAccount_UntilClosed()
         {
             using ProbeServer server = new ProbeServer("accessor-open");
-            CPLMSCOMPerformanceAccessor accessor = Accessor("accessor-open");
+            GroupAccessor accessor = new GroupAccessor { ServerName = "accessor-open" };
             accessor.OpenConnection();
             Assert.Equal(0, accessor.GetMetricsCollection().Count);
+            ManagementGroup first = accessor.Group;
 
             accessor.UserName = "PROBEUSER";
             accessor.Domain = "CORP";
             accessor.Password = "secret";
             accessor.OpenConnection();
             Assert.Equal(0, accessor.GetPerfDataCollection().Count);
+            Assert.False(first.IsConnected);
+            ManagementGroup second = accessor.Group;
             accessor.CloseConnection();
+            Assert.False(second.IsConnected);
             Assert.Throws<NullReferenceException>(() => accessor.GetMetricsCollection());
         }
 

@@ -348,6 +348,8 @@ namespace NorneNex.PLMSCOMPerformanceAccessor
                 logHelper.WriteLine("Opening connection to: " + ServerName);
                 logHelper.WriteLine("UserName: "+UserName);
                 logHelper.WriteLine("Domain: " + Domain);
+                // A group that is already open is disposed once the new one is made.
+                Microsoft.EnterpriseManagement.ManagementGroup previousManagementGroup = m_ManagementGroup;
                 // An empty UserName selects the current process identity, and Domain and Password
                 // are then ignored. UserName must not be null, because Length is read here.
                 if (UserName.Length == 0)
@@ -370,6 +372,10 @@ namespace NorneNex.PLMSCOMPerformanceAccessor
                     m_ManagementGroup = new Microsoft.EnterpriseManagement.ManagementGroup(settings);
 
                 }
+                if (previousManagementGroup != null)
+                {
+                    previousManagementGroup.Dispose();
+                }
                 logHelper.WriteLine("Succeeded to open connection with MOM");
             }
             catch (Exception pException)
@@ -379,8 +385,8 @@ namespace NorneNex.PLMSCOMPerformanceAccessor
             }
         }
         /// <summary>
-        /// This only drops the reference to the group. Nothing is disposed here, and a later
-        /// OpenConnection creates a new group.
+        /// This disposes the group and drops the reference to it, and a later OpenConnection
+        /// creates a new group.
         /// </summary>
         public void CloseConnection()
         {
@@ -392,6 +398,7 @@ namespace NorneNex.PLMSCOMPerformanceAccessor
 
                 if (m_ManagementGroup != null)
                 {
+                    m_ManagementGroup.Dispose();
                     m_ManagementGroup = null;
                 }
             }

@@ -1,5 +1,6 @@
 // Stand-in for the Operations Manager SDK's connection to a management group, which no registry
 // serves. It connects to a ManagementServer stand-in that runs in this process.
+using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Security;
@@ -25,8 +26,9 @@ namespace Microsoft.EnterpriseManagement
     /// <summary>
     /// While its server is stopped, or after it has been started again, the group is not
     /// connected and every call throws ServerDisconnectedException until Reconnect succeeds.
+    /// Dispose closes the connection in the same way.
     /// </summary>
-    public class ManagementGroup
+    public class ManagementGroup : IDisposable
     {
         private readonly string m_strServerName;
         private readonly ManagementGroupConnectionSettings m_settings;
@@ -67,6 +69,11 @@ namespace Microsoft.EnterpriseManagement
             server.Authenticate(m_settings);
             m_server = server;
             m_nRun = server.m_nRun;
+        }
+
+        public void Dispose()
+        {
+            m_nRun = 0;
         }
 
         public string Name
