@@ -155,7 +155,7 @@ namespace NorneNex.PLMSCOMPerformanceAccessor
                                         {
                                             // LastSampledValue is nullable, so it is unwrapped
                                             // only after the null check above.
-                                            pIPLMSCOMMetrics.LastSampledValue = (double)(System.Nullable<System.Double>)(monitoringPerformanceData.LastSampledValue);
+                                            pIPLMSCOMMetrics.LastSampledValue = (double)monitoringPerformanceData.LastSampledValue;
                                         }
                                         else
                                         {
@@ -293,7 +293,7 @@ namespace NorneNex.PLMSCOMPerformanceAccessor
                                         // This cast throws InvalidOperationException if a sample
                                         // has a null value. The catch below logs the exception and
                                         // rethrows it, so the whole call fails.
-                                        pIPLMSCOMPerfDataValue.SampleValue = (double)(System.Nullable<System.Double>)(monitoringPerformanceDataValue.SampleValue);
+                                        pIPLMSCOMPerfDataValue.SampleValue = (double)monitoringPerformanceDataValue.SampleValue;
                                         pIPLMSCOMPerfDataValue.TimeAdded = monitoringPerformanceDataValue.TimeAdded;
                                         pIPLMSCOMPerfDataValue.TimeSampled = monitoringPerformanceDataValue.TimeSampled;
                                         pIPLMSCOMPerfDataCollection.Add(pIPLMSCOMPerfDataValue);
